@@ -12,8 +12,11 @@ public class DebugMode : MonoBehaviour {
 	}
 
 	public void ActivateMediationHeyzap(){
+		HeyzapAds.ShowMediationTestSuite ();
 	}
 
 	public void ToggleFPS(){
+		activeFPS = !FPSCounter.activeSelf;
+		FPSCounter.SetActive (activeFPS);
 	}
 }

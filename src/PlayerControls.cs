@@ -458,7 +458,8 @@ public class PlayerControls : MonoBehaviour
 
         GetComponent<AudioSource>().Play();
 
-        Fire.emit = false;
+        if (Fire != null)
+            Fire.emit = false;
         waterSplash = false;
 
         // The coroutine is started by name and runs for the invulnerability time. Each cycle lasts

@@ -476,10 +476,10 @@ public class PlayerControls : MonoBehaviour
         {
             // Renderers and flares are fetched again on each cycle, so child objects added during
             // the blinking are included.
-            Renderer[] rendererers = gameObject.GetComponentsInChildren<Renderer>();
+            Renderer[] renderers = gameObject.GetComponentsInChildren<Renderer>();
 
-            for ( int i = 0; i < rendererers.Length; i++)
-                rendererers[i].enabled = false;
+            for ( int i = 0; i < renderers.Length; i++)
+                renderers[i].enabled = false;
 
             LensFlare[] flares = gameObject.GetComponentsInChildren<LensFlare>();
 
@@ -488,8 +488,8 @@ public class PlayerControls : MonoBehaviour
 
             yield return new WaitForSeconds(0.2f);
 
-            for ( int i = 0; i < rendererers.Length; i++)
-                rendererers[i].enabled = true;
+            for ( int i = 0; i < renderers.Length; i++)
+                renderers[i].enabled = true;
 
             for ( int i = 0; i < flares.Length; i++)
                 flares[i].enabled = true;

@@ -295,8 +295,7 @@ public class PlayerControls : MonoBehaviour
             
             Vector3 normal = collision.contacts[0].normal;
             
-            EnemyBehaviour enemyScript = collision.gameObject.GetComponent<EnemyBehaviour>();
-            enemyScript.ForceSide();
+            collision.gameObject.GetComponent<EnemyBehaviour>().ForceSide();
             
             // A contact normal that points against forward counts as a hit from behind. It costs
             // DamageAmountBack and also triggers the enemy's HitPlayer; anything else is a side
@@ -381,8 +380,7 @@ public class PlayerControls : MonoBehaviour
 
         if ( enemy)
             {
-                EnemyBehaviour enemyScript = enemy.GetComponent<EnemyBehaviour>();
-                enemyScript.Destroyed();
+                enemy.GetComponent<EnemyBehaviour>().Destroyed();
         }
 
         if (PlayerExplodeWhenDead)
@@ -428,8 +426,7 @@ public class PlayerControls : MonoBehaviour
             }
         }
 
-        Notification note = new Notification(NotificationType.OnPlayerDestroyed);
-        NotificationCenter.defaultCenter.postNotification(note);
+        NotificationCenter.defaultCenter.postNotification(new Notification(NotificationType.OnPlayerDestroyed));
     }
 
     /// <summary>
